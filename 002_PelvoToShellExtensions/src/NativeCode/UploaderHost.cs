@@ -18,6 +18,38 @@ namespace PelvoTo.ShellExtensions.NativeCode
     }
     #endregion
 
+    #region CLIPFORMAT enumeration
+    /// <summary>
+    /// Clipboard formats; the native field is a WORD.
+    /// </summary>
+    internal enum CLIPFORMAT : ushort
+    {
+        CF_HDROP = 15
+    }
+    #endregion
+
+    #region MENUITEMINFO structure
+    /// <summary>
+    /// Field order and types must follow the native MENUITEMINFO layout passed to
+    /// InsertMenuItem.
+    /// </summary>
+    internal struct MENUITEMINFO
+    {
+        public uint cbSize;
+        public uint fMask;
+        public uint fType;
+        public uint fState;
+        public uint wID;
+        public IntPtr hSubMenu;
+        public IntPtr hbmpChecked;
+        public IntPtr hbmpUnchecked;
+        public IntPtr dwItemData;
+        public string dwTypeData;
+        public uint cch;
+        public IntPtr hbmpItem;
+    }
+    #endregion
+
     #region Shell Interfaces
 
     #region IShellExtInit
