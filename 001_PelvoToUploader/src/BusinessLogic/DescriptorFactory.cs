@@ -58,16 +58,16 @@ namespace PelvoTo.Uploader.BusinessLogic
                 // box width.
                 if (((float)img.Height / (float)img.Width) >= ((float)newHeight / (float)newWidth))
                 {
-                    // In this branch newHeight becomes at most the box height, so the vertical
+                    // In this branch newWidth becomes at most the box width, so the horizontal
                     // offset is zero or positive.
-                    newHeight = (int)((float)img.Height * newWidth / img.Width);
+                    newWidth = (int)((float)img.Width * newHeight / img.Height);
                     
-                    thumbnailHeight = (Properties.Settings.Default.LadgeThumbnailSize.Height - newHeight) / 2;
+                    thumbnailWidth = (Properties.Settings.Default.LadgeThumbnailSize.Width - newWidth) / 2;
                 }
                 else
                 {
-                    newWidth = (int)((float)img.Width * newHeight / img.Height);
-                    thumbnailWidth = (Properties.Settings.Default.LadgeThumbnailSize.Width - newWidth) / 2;
+                    newHeight = (int)((float)img.Height * newWidth / img.Width);
+                    thumbnailHeight = (Properties.Settings.Default.LadgeThumbnailSize.Height - newHeight) / 2;
                 }
 
                 thumbnailGraph.DrawImage(img, thumbnailWidth, thumbnailHeight, newWidth, newHeight);
