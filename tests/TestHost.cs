@@ -91,6 +91,37 @@ namespace PelvoTo.Tests
             return found;
         }
 
+        /// <summary>The first descriptor that was not among the given ones, once it is there.</summary>
+        public static ImageDescriptor WaitForNewDescriptor(ImageDescriptor[] before)
+        {
+            ImageDescriptor found = null;
+            WaitFor(() => (found = Array.Find(Repository.Instance.Descriptors, d => Array.IndexOf(before, d) < 0)) != null);
+            return found;
+        }
+
+        public static UploaderListView ListView
+        {
+            get { return FindListView(Form); }
+        }
+
+        static UploaderListView FindListView(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is UploaderListView)
+                {
+                    return (UploaderListView)control;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Raises a control's event through its protected On... method, on the UI thread.</summary>
+        public static void Raise(Control control, string method, EventArgs args)
+        {
+            Ui(() => control.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new Type[] { args.GetType() }, null).Invoke(control, new object[] { args }));
+        }
+
         /// <summary>
         /// Answers the next message box with the button of the given text, from another thread,
         /// the way a user would click it.
