@@ -78,21 +78,9 @@ namespace PelvoTo.Tests
 
             Assert.True(TestHost.Ui(() => HotKeys.FilterMessage(Message(NativeCodeHelper.WM_HOTKEY, id, 0))));
             SelectPrintScreenAreaMainForm selector = null;
-            TestHost.WaitFor(() => (selector = Find()) != null && selector.IsHandleCreated);
+            TestHost.WaitFor(() => (selector = TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>()) != null && selector.IsHandleCreated);
             selector.Invoke(new MethodInvoker(((Button)selector.CancelButton).PerformClick));
-            TestHost.WaitFor(() => Find() == null);
-        }
-
-        static SelectPrintScreenAreaMainForm Find()
-        {
-            foreach (Form form in Application.OpenForms)
-            {
-                if (form is SelectPrintScreenAreaMainForm)
-                {
-                    return (SelectPrintScreenAreaMainForm)form;
-                }
-            }
-            return null;
+            TestHost.WaitFor(() => TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>() == null);
         }
     }
 }

@@ -116,6 +116,18 @@ namespace PelvoTo.Tests
             return null;
         }
 
+        public static T FindOpenForm<T>() where T : Form
+        {
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form is T)
+                {
+                    return (T)form;
+                }
+            }
+            return null;
+        }
+
         /// <summary>Raises a control's event through its protected On... method, on the UI thread.</summary>
         public static void Raise(Control control, string method, EventArgs args)
         {

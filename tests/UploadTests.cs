@@ -133,7 +133,7 @@ namespace PelvoTo.Tests
             ImageDescriptor[] before = Repository.Instance.Descriptors;
             TestHost.Ui(() => CommandProvider.Instance.GetCommand<UploadCustomRegionCommand>().Execute());
             SelectPrintScreenAreaMainForm selector = null;
-            TestHost.WaitFor(() => (selector = FindOpenForm<SelectPrintScreenAreaMainForm>()) != null && selector.IsHandleCreated);
+            TestHost.WaitFor(() => (selector = TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>()) != null && selector.IsHandleCreated);
             selector.Invoke(new MethodInvoker(delegate
             {
                 Invoke(selector, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 20, 0));
@@ -171,18 +171,6 @@ namespace PelvoTo.Tests
             DragEventArgs args = new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
             TestHost.Raise(TestHost.ListView, "OnDragEnter", args);
             return args.Effect;
-        }
-
-        static T FindOpenForm<T>() where T : Form
-        {
-            foreach (Form form in Application.OpenForms)
-            {
-                if (form is T)
-                {
-                    return (T)form;
-                }
-            }
-            return null;
         }
 
         static void Invoke(Control control, string method, EventArgs args)

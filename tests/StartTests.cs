@@ -1,0 +1,93 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text.RegularExpressions;
+
+using PelvoTo.Stubs;
+using PelvoTo.Uploader;
+using PelvoTo.Uploader.Commands;
+using PelvoTo.Uploader.Properties;
+using Xunit;
+
+namespace PelvoTo.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void UpdateCheckNotifiesANewerVersionWithItsLinkOnly()
+        {
+            UploadServer newer = new UploadServer(8643, "9.9.0.0");
+            newer.Start();
+            try
+            {
+                TestHost.Form._notificationCommands = new AbstractCommand[0];
+                Settings.Default.UpdateUrl = "http://localhost:8643/update";
+                UpdateChecker checker = new UpdateChecker();
+                checker.Start();
+                checker.Stop();
+                OpenLinkCommand command = (OpenLinkCommand)Assert.Single(TestHost.Form._notificationCommands);
+                Assert.Equal("http://localhost:8643/download", command._link.ToString());
+
+                TestHost.Form._notificationCommands = new AbstractCommand[0];
+                Settings.Default.UpdateUrl = "http://localhost:8642/update";
+                checker = new UpdateChecker();
+                checker.Start();
+                checker.Stop();
+                Assert.Empty(TestHost.Form._notificationCommands);
+            }
+            finally
+            {
+                newer.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Explorer (the stand-in) builds the shell menu for a selection and clicks its item; the
+        /// program it starts with "files ..." uploads them.
+        /// </summary>
+        [Fact]
+        public void ShellMenuStartsTheProgramWithTheSelectedImagesWhichItUploads()
+        {
+            UploadServer server = TestHost.Server;
+            string home = Path.Combine(TestHost.Folder, "home");
+            string first = TestHost.CreateImage("shell one.png", 20, 20);
+            string second = TestHost.CreateImage("shell-two.jpg", 20, 20);
+            string text = Path.Combine(TestHost.Folder, "shell.txt");
+            File.WriteAllText(text, "no image");
+
+            string output;
+            Assert.Equal(1, Explorer(home, out output, first, text));
+            Assert.DoesNotContain("Upload to Pict.com", output);
+
+            Assert.Equal(0, Explorer(home, out output, first, second));
+            Assert.Contains("Upload to Pict.com", output);
+            string list = Path.Combine(home, ".config", "Pict.com Uploader", "uploads.xml");
+            try
+            {
+                TestHost.WaitFor(() => File.Exists(list) && Regex.Matches(File.ReadAllText(list), "<State>Uploaded</State>").Count == 2);
+            }
+            finally
+            {
+                Process.Start("pkill", "-f \"Image Uploader.exe files\"").WaitForExit();
+            }
+            Assert.Contains("shell one.png", File.ReadAllText(list));
+        }
+
+        static int Explorer(string home, out string output, params string[] files)
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + Path.Combine(folder, "Explorer.exe") + "\" \"" + string.Join("\" \"", files) + "\"");
+            start.UseShellExecute = false;
+            start.RedirectStandardOutput = true;
+            start.EnvironmentVariables["HOME"] = home;
+            start.EnvironmentVariables.Remove("XDG_CONFIG_HOME");
+            using (Process process = Process.Start(start))
+            {
+                // The program it starts keeps the output open, so only Explorer's line is read.
+                output = process.StandardOutput.ReadLine();
+                Assert.True(process.WaitForExit(20000));
+                return process.ExitCode;
+            }
+        }
+    }
+}
