@@ -160,13 +160,21 @@ namespace PelvoTo.Uploader.BusinessLogic
         }
 
         /// <summary>
-        /// Saves when an upload ends.
+        /// Saves when an upload ends. This runs inside the upload, so a failed save is only
+        /// traced and does not count as a failed upload.
         /// </summary>
         private void descriptor_StateChanged(object sender, EventArgs e)
         {
             if (((ImageDescriptor)sender).State != DescriptorState.Uploading && Contains((ImageDescriptor)sender))
             {
-                Save();
+                try
+                {
+                    Save();
+                }
+                catch (Exception ex)
+                {
+                    ErrorManager.HandleError(new UploaderException(ex.Message, ex, false));
+                }
             }
         }
 
