@@ -71,11 +71,7 @@ namespace PelvoTo.Uploader.BusinessLogic
             }
             if (removed)
             {
-                descriptor.StateChanged -= descriptor_StateChanged;
-                if (DescriptorRemoved != null)
-                {
-                    DescriptorRemoved(descriptor);
-                }
+                OnDescriptorRemoved(descriptor);
                 Save();
             }
         }
@@ -101,11 +97,7 @@ namespace PelvoTo.Uploader.BusinessLogic
             }
             foreach (ImageDescriptor descriptor in descriptors)
             {
-                descriptor.StateChanged -= descriptor_StateChanged;
-                if (DescriptorRemoved != null)
-                {
-                    DescriptorRemoved(descriptor);
-                }
+                OnDescriptorRemoved(descriptor);
             }
             Save();
         }
@@ -156,6 +148,15 @@ namespace PelvoTo.Uploader.BusinessLogic
             if (DescriptorAdded != null)
             {
                 DescriptorAdded(descriptor);
+            }
+        }
+
+        private void OnDescriptorRemoved(ImageDescriptor descriptor)
+        {
+            descriptor.StateChanged -= descriptor_StateChanged;
+            if (DescriptorRemoved != null)
+            {
+                DescriptorRemoved(descriptor);
             }
         }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using PelvoTo.Uploader.Properties;
+
 namespace PelvoTo.Uploader.Helpers
 {
     internal static class FileSystemHelper
@@ -51,7 +53,7 @@ namespace PelvoTo.Uploader.Helpers
         {
             string folder = Path.Combine(UserDataFolder, "Screenshots");
             Directory.CreateDirectory(folder);
-            string extension = SettingsHelper.ScreenshotImageFormat.ToString().ToLower();
+            string extension = Settings.Default.ScreenshotFormat.ToLower();
             string name = string.Format("Screenshot {0:yyyy-MM-dd HH.mm.ss}", DateTime.Now);
             string path = Path.Combine(folder, name + "." + extension);
             for (int i = 2; File.Exists(path); i++)

@@ -56,27 +56,29 @@ namespace PelvoTo.Uploader.UI
             this._trayMenu = new ContextMenuStrip(this.components);
             this._toolTip = new ToolTip(this.components);
             this.SuspendLayout();
+            Image header = Resources.header;
+            Icon mainIcon = Resources.MainIcon;
 
             this._mainMenu.Items.AddRange(_uiFactory.GetMainMenuItems());
 
             this._header.Dock = DockStyle.Top;
-            this._header.Height = Resources.header.Height;
-            this._header.BackgroundImage = Resources.header;
+            this._header.Height = header.Height;
+            this._header.BackgroundImage = header;
             this._header.Controls.AddRange(new Control[] { this._uploadImgBtn, this._screenAreaBtn, this._clearUploadsLink });
 
             InitializeImageButton(this._uploadImgBtn, Resources.uploadImgBtn_out, Resources.uploadImgBtn_on, typeof(UploadFromFileCommand), 10);
-            InitializeImageButton(this._screenAreaBtn, Resources.screenAreaBtn_out, Resources.screenAreaBtn_on, typeof(UploadCustomRegionCommand), 20 + Resources.uploadImgBtn_out.Width);
+            InitializeImageButton(this._screenAreaBtn, Resources.screenAreaBtn_out, Resources.screenAreaBtn_on, typeof(UploadCustomRegionCommand), 20 + this._uploadImgBtn.Width);
 
             this._clearUploadsLink.Text = CommandProvider.Instance[typeof(ClearUploadsCommand)].Text;
             this._clearUploadsLink.AutoSize = true;
             this._clearUploadsLink.BackColor = Color.Transparent;
-            this._clearUploadsLink.Location = new Point(30 + 2 * Resources.uploadImgBtn_out.Width, this._header.Height - 20);
+            this._clearUploadsLink.Location = new Point(30 + this._uploadImgBtn.Width + this._screenAreaBtn.Width, this._header.Height - 20);
             this._clearUploadsLink.LinkClicked += delegate { CommandProvider.Instance.ExecuteCommand(typeof(ClearUploadsCommand)); };
 
             this._listView.Dock = DockStyle.Fill;
 
             this._trayMenu.Items.AddRange(_uiFactory.GetTrayMenuItem());
-            this._notifyIcon.Icon = Resources.MainIcon;
+            this._notifyIcon.Icon = mainIcon;
             this._notifyIcon.Text = Resources.ProductName;
             this._notifyIcon.ContextMenuStrip = this._trayMenu;
             this._notifyIcon.Visible = true;
@@ -84,8 +86,8 @@ namespace PelvoTo.Uploader.UI
             this._notifyIcon.BalloonTipClicked += new EventHandler(_notifyIcon_BalloonTipClicked);
 
             this.Text = Resources.ProductName;
-            this.Icon = Resources.MainIcon;
-            this.ClientSize = new Size(Resources.header.Width, 480);
+            this.Icon = mainIcon;
+            this.ClientSize = new Size(header.Width, 480);
             this.MainMenuStrip = this._mainMenu;
             this.Controls.Add(this._listView);
             this.Controls.Add(this._header);

@@ -42,12 +42,12 @@ namespace PelvoTo.Uploader.UI
             this.SuspendLayout();
 
             this._makeScreenshotButton.Image = Resources.makeScreenshotButton;
-            this._makeScreenshotButton.Size = new Size(Resources.makeScreenshotButton.Width + 8, Resources.makeScreenshotButton.Height + 8);
+            this._makeScreenshotButton.Size = this._makeScreenshotButton.Image.Size + new Size(8, 8);
             this._makeScreenshotButton.Location = new Point(10, 10);
             this._makeScreenshotButton.Click += new EventHandler(_makeScreenshotButton_Click);
 
             this._makeScreenshotCloseButton.Image = Resources.makeScreenshotCloseButton;
-            this._makeScreenshotCloseButton.Size = new Size(Resources.makeScreenshotCloseButton.Width + 8, Resources.makeScreenshotCloseButton.Height + 8);
+            this._makeScreenshotCloseButton.Size = this._makeScreenshotCloseButton.Image.Size + new Size(8, 8);
             this._makeScreenshotCloseButton.Location = new Point(20 + this._makeScreenshotButton.Width, 10);
             this._makeScreenshotCloseButton.DialogResult = DialogResult.Cancel;
 
