@@ -77,8 +77,7 @@ namespace PelvoTo.Tests
             Assert.False(TestHost.Ui(() => HotKeys.FilterMessage(Message(NativeCodeHelper.WM_HOTKEY, 1, 0))));
 
             Assert.True(TestHost.Ui(() => HotKeys.FilterMessage(Message(NativeCodeHelper.WM_HOTKEY, id, 0))));
-            SelectPrintScreenAreaMainForm selector = null;
-            TestHost.WaitFor(() => (selector = TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>()) != null && selector.IsHandleCreated);
+            SelectPrintScreenAreaMainForm selector = TestHost.WaitForOpenForm<SelectPrintScreenAreaMainForm>();
             selector.Invoke(new MethodInvoker(((Button)selector.CancelButton).PerformClick));
             TestHost.WaitFor(() => TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>() == null);
         }

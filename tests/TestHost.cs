@@ -128,10 +128,24 @@ namespace PelvoTo.Tests
             return null;
         }
 
+        /// <summary>The open form of the given type, once its window exists.</summary>
+        public static T WaitForOpenForm<T>() where T : Form
+        {
+            T found = null;
+            WaitFor(() => (found = FindOpenForm<T>()) != null && found.IsHandleCreated);
+            return found;
+        }
+
+        /// <summary>Raises a control's event through its protected On... method, on the calling thread.</summary>
+        public static void Call(Control control, string method, EventArgs args)
+        {
+            typeof(Control).GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(control, new object[] { args });
+        }
+
         /// <summary>Raises a control's event through its protected On... method, on the UI thread.</summary>
         public static void Raise(Control control, string method, EventArgs args)
         {
-            Ui(() => control.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new Type[] { args.GetType() }, null).Invoke(control, new object[] { args }));
+            Ui(() => Call(control, method, args));
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Reflection;
 using System.Windows.Forms;
 
 using PelvoTo.Uploader;
@@ -132,12 +131,11 @@ namespace PelvoTo.Tests
         {
             ImageDescriptor[] before = Repository.Instance.Descriptors;
             TestHost.Ui(() => CommandProvider.Instance.GetCommand<UploadCustomRegionCommand>().Execute());
-            SelectPrintScreenAreaMainForm selector = null;
-            TestHost.WaitFor(() => (selector = TestHost.FindOpenForm<SelectPrintScreenAreaMainForm>()) != null && selector.IsHandleCreated);
+            SelectPrintScreenAreaMainForm selector = TestHost.WaitForOpenForm<SelectPrintScreenAreaMainForm>();
             selector.Invoke(new MethodInvoker(delegate
             {
-                Invoke(selector, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 20, 0));
-                Invoke(selector, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 110, 80, 0));
+                TestHost.Call(selector, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 20, 0));
+                TestHost.Call(selector, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 110, 80, 0));
                 ((Button)selector.AcceptButton).PerformClick();
             }));
             ImageDescriptor descriptor = TestHost.WaitForNewDescriptor(before);
@@ -171,11 +169,6 @@ namespace PelvoTo.Tests
             DragEventArgs args = new DragEventArgs(new DataObject(DataFormats.FileDrop, paths), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
             TestHost.Raise(TestHost.ListView, "OnDragEnter", args);
             return args.Effect;
-        }
-
-        static void Invoke(Control control, string method, EventArgs args)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { args });
         }
     }
 }
