@@ -1,7 +1,8 @@
 // Stand-in for the image host the uploader posts to, which can't be had here: a small HTTP
 // server on localhost. POST <prefix>upload[?auth=CODE] takes a multipart "Filedata" part,
 // decodes the image and keeps it; POST <prefix>update names the newest program version;
-// GET <prefix>i/ID/TYPE serves a stored copy.
+// GET <prefix>i/ID/TYPE serves a stored copy. The auth codes it gives out and the copies it keeps
+// last across restarts, in UploadServer/PORT under the user's data folder (~/.config under Mono).
 // Usage: mono UploadServer.exe [port] [version]
 using System;
 using System.Collections.Generic;
@@ -23,7 +24,7 @@ namespace PelvoTo.Stubs
         readonly HttpListener _listener = new HttpListener();
         readonly string _prefix;
         readonly string _version;
-        readonly Dictionary<string, byte[]> _copies = new Dictionary<string, byte[]>();
+        readonly string _dataFolder;
         readonly List<string> _authCodes = new List<string>();
         int _lastId;
 
@@ -32,10 +33,16 @@ namespace PelvoTo.Stubs
             _prefix = string.Format("http://localhost:{0}/", port);
             _version = version;
             _listener.Prefixes.Add(_prefix);
+            _dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UploadServer", port.ToString());
+            Directory.CreateDirectory(Path.Combine(_dataFolder, "i"));
+            if (File.Exists(AuthCodesFile)) _authCodes.AddRange(File.ReadAllLines(AuthCodesFile));
+            _lastId = Directory.GetDirectories(Path.Combine(_dataFolder, "i")).Length;
         }
 
+        string AuthCodesFile { get { return Path.Combine(_dataFolder, "auth.txt"); } }
+
         /// <summary>Auth codes given out so far.</summary>
-        public int AuthCodesIssued { get { lock (_copies) return _authCodes.Count; } }
+        public int AuthCodesIssued { get { lock (_authCodes) return _authCodes.Count; } }
 
         public static void Main(string[] args)
         {
@@ -80,9 +87,9 @@ namespace PelvoTo.Stubs
             }
             if (context.Request.HttpMethod == "GET" && path.StartsWith("i/"))
             {
-                byte[] data;
-                lock (_copies) _copies.TryGetValue(path, out data);
-                if (data == null) { context.Response.StatusCode = 404; return; }
+                string file = Path.Combine(_dataFolder, path);
+                if (!File.Exists(file)) { context.Response.StatusCode = 404; return; }
+                byte[] data = File.ReadAllBytes(file);
                 context.Response.ContentType = "image/png";
                 context.Response.OutputStream.Write(data, 0, data.Length);
             }
@@ -110,12 +117,13 @@ namespace PelvoTo.Stubs
         string Upload(string auth, string contentType, byte[] body)
         {
             string newCode = null;
-            lock (_copies)
+            lock (_authCodes)
             {
                 if (auth == null)
                 {
                     newCode = Guid.NewGuid().ToString("N");
                     _authCodes.Add(newCode);
+                    File.AppendAllText(AuthCodesFile, newCode + "\n");
                 }
                 else if (!_authCodes.Contains(auth))
                 {
@@ -157,7 +165,8 @@ namespace PelvoTo.Stubs
         string Copy(int id, string type, bool recommended, int width, int height, byte[] data)
         {
             string key = string.Format("i/{0}/{1}", id, type);
-            lock (_copies) _copies[key] = data;
+            Directory.CreateDirectory(Path.Combine(_dataFolder, "i", id.ToString()));
+            File.WriteAllBytes(Path.Combine(_dataFolder, key), data);
             string url = SecurityElement.Escape(_prefix + key);
             return string.Format("<copy recommended=\"{0}\" type=\"{1}\" width=\"{2}\" height=\"{3}\">" +
                 "<link type=\"directLink\">{4}</link>" +
