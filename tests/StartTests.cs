@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 
 using PelvoTo.Stubs;
 using PelvoTo.Uploader;
 using PelvoTo.Uploader.Commands;
 using PelvoTo.Uploader.Properties;
+using PelvoTo.Uploader.UI;
 using Xunit;
 
 namespace PelvoTo.Tests
@@ -38,6 +42,34 @@ namespace PelvoTo.Tests
             finally
             {
                 newer.Stop();
+            }
+        }
+
+        /// <summary>
+        /// Exit's closing of the main window hides the tray icon and unregisters the hot keys; a
+        /// later FormClosing handler cancels the exit so the window stays for the other tests.
+        /// </summary>
+        [Fact]
+        public void ExitHidesTheTrayIconAndUnregistersTheHotKeys()
+        {
+            NotifyIcon icon = (NotifyIcon)typeof(MainForm).GetField("_notifyIcon", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(TestHost.Form);
+            Dictionary<int, Type> hotKeys = (Dictionary<int, Type>)typeof(HotKeys).GetField("_commands", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            FormClosingEventHandler keepRunning = (sender, e) => e.Cancel = true;
+            TestHost.Form.FormClosing += keepRunning;
+            try
+            {
+                TestHost.Ui(() => CommandProvider.Instance.ExecuteCommand(typeof(ExitCommand)));
+                Assert.False(icon.Visible);
+                Assert.Empty(hotKeys);
+            }
+            finally
+            {
+                TestHost.Form.FormClosing -= keepRunning;
+                TestHost.Ui(() =>
+                {
+                    icon.Visible = true;
+                    HotKeys.Register(TestHost.Form);
+                });
             }
         }
 

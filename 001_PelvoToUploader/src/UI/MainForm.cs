@@ -93,7 +93,6 @@ namespace PelvoTo.Uploader.UI
             this.Controls.Add(this._header);
             this.Controls.Add(this._mainMenu);
             this.FormClosing += new FormClosingEventHandler(MainForm_FormClosing);
-            this.FormClosed += new FormClosedEventHandler(MainForm_FormClosed);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
@@ -177,7 +176,8 @@ namespace PelvoTo.Uploader.UI
         }
 
         /// <summary>
-        /// The close box only hides the window to the tray.
+        /// The close box only hides the window to the tray; any other closing (Exit) ends the run
+        /// here, as Mono's Application.Exit raises FormClosing but never FormClosed.
         /// </summary>
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
         {
@@ -185,11 +185,8 @@ namespace PelvoTo.Uploader.UI
             {
                 e.Cancel = true;
                 this.Hide();
+                return;
             }
-        }
-
-        private void MainForm_FormClosed(object sender, FormClosedEventArgs e)
-        {
             _notifyIcon.Visible = false;
             try
             {
