@@ -74,6 +74,18 @@ namespace PelvoTo.Tests
         }
 
         /// <summary>
+        /// The tray menu, built while the main window lacks the focus, offers Open.
+        /// </summary>
+        [Fact]
+        public void TrayMenuOffersOpenWhileTheWindowLacksTheFocus()
+        {
+            ToolStripMenuItem open = TestHost.Ui(() => TestHost.Form._uiFactory.GetTrayMenuItem()[0]);
+            Assert.False(TestHost.Ui(() => TestHost.Form.Focused));
+            Assert.Equal("&Open", open.Text);
+            Assert.True(open.Enabled);
+        }
+
+        /// <summary>
         /// Explorer (the stand-in) builds the shell menu for a selection and clicks its item; the
         /// program it starts with "files ..." uploads them.
         /// </summary>

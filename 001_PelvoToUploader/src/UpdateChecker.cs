@@ -45,7 +45,7 @@ namespace PelvoTo.Uploader
                 {
                     System.Net.HttpWebRequest request = GetRequestObject();
 
-                    System.Net.WebResponse response = request.GetResponse();
+                    using (System.Net.WebResponse response = request.GetResponse())
                     using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
                     {
                         System.IO.StreamReader streamReader = new System.IO.StreamReader(response.GetResponseStream());

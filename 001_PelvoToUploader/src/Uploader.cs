@@ -45,8 +45,10 @@ namespace PelvoTo.Uploader
                             break;//descriptor already removed, no need to upload
 
                         HttpWebRequest webReq = GetRequestObject(descriptor);
-                        HttpWebResponse webResp = (HttpWebResponse)webReq.GetResponse();
-                        descriptor.ServerDescriptor = ServerResponce(webResp);
+                        using (HttpWebResponse webResp = (HttpWebResponse)webReq.GetResponse())
+                        {
+                            descriptor.ServerDescriptor = ServerResponce(webResp);
+                        }
                         descriptor.UploadTime = DateTime.Now;
                         descriptor.State = DescriptorState.Uploaded;
                         break;

@@ -71,10 +71,10 @@ namespace PelvoTo.Uploader.BusinessLogic
                 }
 
                 thumbnailGraph.DrawImage(img, thumbnailWidth, thumbnailHeight, newWidth, newHeight);
-                thumbnailGraph.DrawRectangle(new Pen(Color.Gray), 0, 0,
+                thumbnailGraph.DrawRectangle(Pens.Gray, 0, 0,
                     Properties.Settings.Default.LadgeThumbnailSize.Width - 1,
                     Properties.Settings.Default.LadgeThumbnailSize.Height - 1);
-                thumbnailGraph.DrawRectangle(new Pen(Color.LightGray), 1, 1,
+                thumbnailGraph.DrawRectangle(Pens.LightGray, 1, 1,
                   Properties.Settings.Default.LadgeThumbnailSize.Width - 3,
                   Properties.Settings.Default.LadgeThumbnailSize.Height - 3);
 
@@ -85,12 +85,14 @@ namespace PelvoTo.Uploader.BusinessLogic
                 // Flushes the drawing to the thumbnail bitmap before it is copied, because the
                 // using block disposes that bitmap on return.
                 thumbnailGraph.Flush();
+                thumbnailGraph.Dispose();
 
                 Graphics gr;
                 gr = Graphics.FromImage(newImage);
                 gr.DrawImage(thumbnail, new Rectangle(0, 0,
                      Properties.Settings.Default.LadgeThumbnailSize.Width,
                      Properties.Settings.Default.LadgeThumbnailSize.Height));
+                gr.Dispose();
 
                 return newImage;
             }

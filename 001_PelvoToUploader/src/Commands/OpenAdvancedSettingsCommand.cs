@@ -14,8 +14,10 @@ namespace PelvoTo.Uploader.Commands
         /// </summary>
         protected override void OnExecute()
         {
-            AbvansedSettingsEditorForm form = new AbvansedSettingsEditorForm();
-            form.ShowDialog();
+            using (AbvansedSettingsEditorForm form = new AbvansedSettingsEditorForm())
+            {
+                form.ShowDialog();
+            }
         }
     }
 }

@@ -13,8 +13,8 @@ namespace PelvoTo.Uploader.Commands
         }
 
         /// <summary>
-        /// With no main form the command is always enabled. Otherwise it is enabled only while the
-        /// form has focus.
+        /// With no main form the command is always enabled. Otherwise it is enabled while the form
+        /// lacks the focus, that is while it is hidden, minimized or behind another window.
         /// </summary>
         public override bool Enabled
         {
@@ -24,7 +24,7 @@ namespace PelvoTo.Uploader.Commands
                 {
                     return true;
                 }
-                return MainForm.Instance.Focused;
+                return !MainForm.Instance.Focused;
             }
         }
 

@@ -14,8 +14,10 @@ namespace PelvoTo.Uploader.Commands
         /// </summary>
         protected override void OnExecute()
         {
-            ScreenshotSettingsEditor seForm = new ScreenshotSettingsEditor();
-            seForm.ShowDialog();
+            using (ScreenshotSettingsEditor seForm = new ScreenshotSettingsEditor())
+            {
+                seForm.ShowDialog();
+            }
         }
     }
 }

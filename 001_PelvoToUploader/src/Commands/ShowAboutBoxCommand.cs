@@ -14,8 +14,10 @@ namespace PelvoTo.Uploader.Commands
         /// </summary>
         protected override void OnExecute()
         {
-            AboutRalteniaBox aboutForm = new AboutRalteniaBox();
-            aboutForm.ShowDialog();
+            using (AboutRalteniaBox aboutForm = new AboutRalteniaBox())
+            {
+                aboutForm.ShowDialog();
+            }
         }
     }
 }

@@ -49,17 +49,18 @@ namespace PelvoTo.Uploader.Commands
             {
                 // Reset in finally, so a failed capture does not block later attempts.
                 _isFormShowed = true;
-                SelectPrintScreenAreaMainForm printScreenForm = new SelectPrintScreenAreaMainForm();
-
-                if (printScreenForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                using (SelectPrintScreenAreaMainForm printScreenForm = new SelectPrintScreenAreaMainForm())
                 {
-                    Image img = printScreenForm.ScreenShot;
-                    string tempPath = FileSystemHelper.GetPathForScreenshot();
-                    // The screenshot is saved first, so the descriptor has a file path that can
-                    // later reload the image.
-                    img.Save(tempPath, SettingsHelper.ScreenshotImageFormat);
-                    UploadImage(img, tempPath, true);
-                    CommandProvider.Instance.ExecuteCommand(typeof(OpenMainFormCommand));
+                    if (printScreenForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                    {
+                        Image img = printScreenForm.ScreenShot;
+                        string tempPath = FileSystemHelper.GetPathForScreenshot();
+                        // The screenshot is saved first, so the descriptor has a file path that can
+                        // later reload the image.
+                        img.Save(tempPath, SettingsHelper.ScreenshotImageFormat);
+                        UploadImage(img, tempPath, true);
+                        CommandProvider.Instance.ExecuteCommand(typeof(OpenMainFormCommand));
+                    }
                 }
             }
             catch (Exception ex)

@@ -105,7 +105,11 @@ namespace PelvoTo.Uploader.UI
                     {
                         // Replacing the image list entry redraws from the clean thumbnail each
                         // time, so frames never pile up on one another.
-                        this.LargeImageList.Images[item.ImageIndex] = DrowStateImage(descriptor.LargeThumbnailImage.Image, progressImg, true);
+                        // The image list keeps a copy, so the drawn frame is disposed at once.
+                        using (Image frame = DrowStateImage(descriptor.LargeThumbnailImage.Image, progressImg, true))
+                        {
+                            this.LargeImageList.Images[item.ImageIndex] = frame;
+                        }
                         this.Invalidate(item.Bounds);
                         this.Update();
                     }
@@ -290,7 +294,6 @@ namespace PelvoTo.Uploader.UI
         {
             System.Drawing.Image img = (System.Drawing.Image)backgrooundImg.Clone();
 
-            // The Graphics is not disposed here, so its handle lasts until finalization.
             System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(img);
             if (center)
                 graphics.DrawImage(stateImg, (backgrooundImg.Width - stateImg.Size.Width) / 2, (backgrooundImg.Height - stateImg.Size.Height) / 2, stateImg.Size.Width, stateImg.Size.Height);
@@ -298,6 +301,7 @@ namespace PelvoTo.Uploader.UI
                 graphics.DrawImage(stateImg, backgrooundImg.Width - stateImg.Size.Width, backgrooundImg.Height - stateImg.Size.Height, stateImg.Size.Width, stateImg.Size.Height);
 
             graphics.Flush();
+            graphics.Dispose();
             return img;
         }
 
