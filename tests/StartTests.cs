@@ -3,9 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 
+using PelvoTo.ShellExtensions;
 using PelvoTo.Stubs;
 using PelvoTo.Uploader;
 using PelvoTo.Uploader.Commands;
@@ -115,6 +120,76 @@ namespace PelvoTo.Tests
                 Process.Start("pkill", "-f \"Image Uploader.exe files\"").WaitForExit();
             }
             Assert.Contains("shell one.png", File.ReadAllText(list));
+        }
+
+        /// <summary>
+        /// Each right-click builds a menu, and every one shows the bitmap the first made. A verb
+        /// the shell runs on the selection by name reaches the handler too; only the offset of
+        /// the menu's own item starts the program.
+        /// </summary>
+        [Fact]
+        public void ShellMenuKeepsOneBitmapAndStartsTheProgramForItsItemOnly()
+        {
+            string folder = Path.Combine(TestHost.Folder, "install");
+            string started = Path.Combine(folder, "started.txt");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Pict.com Image Uploader"), "#!/bin/sh\necho \"$@\" >> \"" + started + "\"\n");
+            Process.Start("chmod", "+x \"" + Path.Combine(folder, "Pict.com Image Uploader") + "\"").WaitForExit();
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Pict.com Uploader\Settings"))
+            {
+                key.SetValue("InstallPath", folder);
+            }
+            string image = TestHost.CreateImage("verb.png", 20, 20);
+
+            UploaderShellMenu menu = new SelectionMenu(image);
+            IntPtr bitmap = QueryContextMenu(menu);
+            Assert.Equal(bitmap, QueryContextMenu(new SelectionMenu(image)));
+            InvokeCommand(menu, Marshal.StringToHGlobalAnsi("open"));
+            InvokeCommand(menu, (IntPtr)1);
+            TestHost.WaitFor(() => File.Exists(started));
+            Thread.Sleep(500);
+            Assert.Equal(new[] { "files " + image }, File.ReadAllLines(started));
+        }
+
+        /// <summary>
+        /// The shell extension with a selection of one file, as a DROPFILES block of ANSI names.
+        /// </summary>
+        class SelectionMenu : UploaderShellMenu
+        {
+            public SelectionMenu(string file)
+            {
+                byte[] names = Encoding.ASCII.GetBytes(file + "\0\0");
+                m_hDrop = Marshal.AllocHGlobal(20 + names.Length);
+                Marshal.Copy(new byte[20], 0, m_hDrop, 20);
+                Marshal.WriteInt32(m_hDrop, 20);
+                Marshal.Copy(names, 0, m_hDrop + 20, names.Length);
+            }
+        }
+
+        static readonly Type ShellContextMenu = typeof(UploaderShellMenu).Assembly.GetType("PelvoTo.ShellExtensions.NativeCode.IContextMenu");
+
+        /// <summary>
+        /// Builds the menu; the Windows API stand-in keeps { int count; uint id; IntPtr bitmap; }
+        /// for it. Returns the item's bitmap.
+        /// </summary>
+        static IntPtr QueryContextMenu(UploaderShellMenu menu)
+        {
+            IntPtr hMenu = Marshal.AllocHGlobal(16);
+            Marshal.Copy(new byte[16], 0, hMenu, 16);
+            ShellContextMenu.GetMethod("QueryContextMenu").Invoke(menu, new object[] { hMenu, 0u, 0u, 0x7FFFu, 0u });
+            Assert.Equal(1, Marshal.ReadInt32(hMenu));
+            return Marshal.ReadIntPtr(hMenu, 8);
+        }
+
+        /// <summary>
+        /// Invokes a command given as CMINVOKECOMMANDINFO's lpVerb: an offset or a verb string.
+        /// </summary>
+        static void InvokeCommand(UploaderShellMenu menu, IntPtr verb)
+        {
+            IntPtr info = Marshal.AllocHGlobal(64);
+            Marshal.Copy(new byte[64], 0, info, 64);
+            Marshal.WriteIntPtr(info, 8 + IntPtr.Size, verb);
+            ShellContextMenu.GetMethod("InvokeCommand").Invoke(menu, new object[] { info });
         }
 
         static int Explorer(string home, out string output, params string[] files)

@@ -20,6 +20,10 @@ namespace PelvoTo.ShellExtensions
         protected IntPtr m_hDrop = IntPtr.Zero;
         protected string m_fileName;
         private static string _productName = "Pict.comn Uploader";
+        /// <summary>
+        /// The item's check-mark bitmap, made on the first menu and shared by every later one.
+        /// </summary>
+        private static IntPtr _menuBitmap = IntPtr.Zero;
         #endregion
 
         #region Implementation IContextMenu
@@ -39,10 +43,11 @@ namespace PelvoTo.ShellExtensions
                     // Passing 0xFFFFFFFF as the index makes DragQueryFile return the count of
                     // dropped files instead of copying a name.
                     uint fileCount = NativeCodeHelper.DragQueryFile(m_hDrop, 0xFFFFFFFF, null, 0);
+                    fileNames.Clear();
                     if (fileCount > 0)
                     {
                         // One non-image file in the selection hides the item for the whole
-                        // selection; names already added stay in fileNames.
+                        // selection; names already added stay in fileNames until the next query.
                         for (uint i = 0; i < fileCount; i++)
                         {
                             StringBuilder s1 = new StringBuilder(1024);
@@ -78,9 +83,14 @@ namespace PelvoTo.ShellExtensions
                         bmp.MakeTransparent(Color.Transparent);
                     }
 
-                    // GetHbitmap returns a new GDI handle each call; it is not released here, so
-                    // every menu query allocates another bitmap.
-                    IntPtr hBmp = bmp.GetHbitmap();
+                    // GetHbitmap returns a new GDI handle each call, so only the first menu makes
+                    // one and the later ones share it; the menu does not own it.
+                    if (_menuBitmap == IntPtr.Zero)
+                    {
+                        _menuBitmap = bmp.GetHbitmap();
+                    }
+                    bmp.Dispose();
+                    IntPtr hBmp = _menuBitmap;
                     mii.hbmpUnchecked = hBmp;
                     mii.hbmpChecked = hBmp;
 
@@ -121,8 +131,10 @@ namespace PelvoTo.ShellExtensions
             try
             {
                 // fileNames is filled by QueryContextMenu, so nothing is launched if the menu was
-                // never built or the selection was rejected.
-                if (fileNames != null && fileNames.Count > 0)
+                // never built or the selection was rejected. The verb is the offset of the chosen
+                // item from idCmdFirst, 1 for this one, or a pointer to a verb string.
+                INVOKECOMMANDINFO info = (INVOKECOMMANDINFO)Marshal.PtrToStructure(pici, typeof(INVOKECOMMANDINFO));
+                if (info.verb == 1 && fileNames != null && fileNames.Count > 0)
                 {
                     // Each path is quoted and followed by a space, e.g. two files give: files
                     // "C:\a.jpg" "C:\b.png" .
@@ -264,7 +276,10 @@ namespace PelvoTo.ShellExtensions
                             throw new ApplicationException("'" + @"HKLM\" + keyName + @"\' registry key could not be found. Probably application was not correctly installed.");
                         }
                     }
-                    return (String)regKey.GetValue("InstallPath");
+                    using (regKey)
+                    {
+                        return (String)regKey.GetValue("InstallPath");
+                    }
                 }
                 catch (Exception e)
                 {

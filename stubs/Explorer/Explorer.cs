@@ -51,8 +51,9 @@ namespace PelvoTo.Stubs
 
             shellExtInit.GetMethod("Initialize").Invoke(menu, new object[] { IntPtr.Zero, CreateDataObject(args), IntPtr.Zero });
 
-            // The stand-in's InsertMenuItem counts the items in the int a menu handle points at.
-            IntPtr hMenu = Marshal.AllocHGlobal(4);
+            // The stand-in's InsertMenuItem keeps { int count; uint id; IntPtr bitmap; } for a menu
+            // handle: the count of its items and the id of the last one.
+            IntPtr hMenu = Marshal.AllocHGlobal(8 + IntPtr.Size);
             Marshal.WriteInt32(hMenu, 0);
             contextMenu.GetMethod("QueryContextMenu").Invoke(menu, new object[] { hMenu, 0u, 0u, 0x7FFFu, 0u });
             if (Marshal.ReadInt32(hMenu) == 0)
@@ -60,7 +61,13 @@ namespace PelvoTo.Stubs
                 Console.WriteLine("no menu item added");
                 return 1;
             }
-            contextMenu.GetMethod("InvokeCommand").Invoke(menu, new object[] { IntPtr.Zero });
+            // A click hands over CMINVOKECOMMANDINFO { cbSize, fMask, hwnd, lpVerb, ... } with the
+            // item's offset from idCmdFirst (0 here) as lpVerb.
+            IntPtr invoke = Marshal.AllocHGlobal(64);
+            Marshal.Copy(new byte[64], 0, invoke, 64);
+            Marshal.WriteInt32(invoke, 0, 16 + 5 * IntPtr.Size);
+            Marshal.WriteIntPtr(invoke, 8 + IntPtr.Size, (IntPtr)Marshal.ReadInt32(hMenu, 4));
+            contextMenu.GetMethod("InvokeCommand").Invoke(menu, new object[] { invoke });
             return 0;
         }
 

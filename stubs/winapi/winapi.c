@@ -63,10 +63,17 @@ typedef struct {
 } MENUITEMINFO;
 
 /* There is no menu to draw: the item is printed, one line each. A menu handle is taken to point
-   at the int that counts its items. */
+   at a MENU: the count of its items, and the id and check-mark bitmap of the last one. */
+typedef struct { int count; unsigned int id; HANDLE bitmap; } MENU;
+
 int InsertMenuItem(HANDLE hMenu, unsigned int item, int byPosition, MENUITEMINFO *mii)
 {
-    if (hMenu) (*(int *)hMenu)++;
+    MENU *menu = (MENU *)hMenu;
+    if (menu) {
+        menu->count++;
+        menu->id = mii->wID;
+        menu->bitmap = mii->hbmpChecked;
+    }
     printf("menu item %u: %s\n", mii->wID, mii->dwTypeData ? mii->dwTypeData : "");
     fflush(stdout);
     return 1;
