@@ -133,8 +133,9 @@ namespace PelvoTo.Tests
             string folder = Path.Combine(TestHost.Folder, "install");
             string started = Path.Combine(folder, "started.txt");
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Pict.com Image Uploader"), "#!/bin/sh\necho \"$@\" >> \"" + started + "\"\n");
-            Process.Start("chmod", "+x \"" + Path.Combine(folder, "Pict.com Image Uploader") + "\"").WaitForExit();
+            string launcher = Path.Combine(folder, "Pict.com Image Uploader");
+            File.WriteAllText(launcher, "#!/bin/sh\necho \"$@\" >> \"" + started + "\"\n");
+            Process.Start("chmod", "+x \"" + launcher + "\"").WaitForExit();
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"Software\Pict.com Uploader\Settings"))
             {
                 key.SetValue("InstallPath", folder);

@@ -75,21 +75,21 @@ namespace PelvoTo.ShellExtensions
                     mii.dwTypeData = "Upload to Pict.com";
                     mii.fState = (uint)MF.ENABLED;
 
-                    Bitmap bmp = global::ShellExtensions.Resources.MainIcon;
-
-                    // Major version 6 or higher means Windows Vista or later.
-                    if (Environment.OSVersion.Version.Major >= 6) // Windows Vista or higher
-                    {
-                        bmp.MakeTransparent(Color.Transparent);
-                    }
-
                     // GetHbitmap returns a new GDI handle each call, so only the first menu makes
                     // one and the later ones share it; the menu does not own it.
                     if (_menuBitmap == IntPtr.Zero)
                     {
+                        Bitmap bmp = global::ShellExtensions.Resources.MainIcon;
+
+                        // Major version 6 or higher means Windows Vista or later.
+                        if (Environment.OSVersion.Version.Major >= 6) // Windows Vista or higher
+                        {
+                            bmp.MakeTransparent(Color.Transparent);
+                        }
+
                         _menuBitmap = bmp.GetHbitmap();
+                        bmp.Dispose();
                     }
-                    bmp.Dispose();
                     IntPtr hBmp = _menuBitmap;
                     mii.hbmpUnchecked = hBmp;
                     mii.hbmpChecked = hBmp;
