@@ -11,7 +11,7 @@ if ! (exec 3<>/dev/tcp/localhost/8642) 2>/dev/null; then
     trap 'kill $! 2>/dev/null' EXIT
     sleep 1
 fi
-program="001_PelvoToUploader/src/bin/Debug/net48/Pict.com Image Uploader.exe"
+program="PelvoTo.Uploader/bin/Debug/net48/Pict.com Image Uploader.exe"
 if [ -z "${DISPLAY:-}" ]; then
     xvfb-run -a -s "-screen 0 1024x768x24" mono "$program" "$@"
 else
