@@ -50,15 +50,15 @@ namespace PelvoTo.ShellExtensions
                         // selection; names already added stay in fileNames until the next query.
                         for (uint i = 0; i < fileCount; i++)
                         {
-                            StringBuilder s1 = new StringBuilder(1024);
+                            StringBuilder fileName = new StringBuilder(1024);
                             // The buffer is marshalled as ANSI, so paths with characters outside
                             // the current code page come back altered.
-                            NativeCodeHelper.DragQueryFile(m_hDrop, i, s1, (uint)(s1.Capacity + 1));                            
-                            if (!IsImageExtension(s1.ToString()))
+                            NativeCodeHelper.DragQueryFile(m_hDrop, i, fileName, (uint)(fileName.Capacity + 1));
+                            if (!IsImageExtension(fileName.ToString()))
                             {
                                 return 0;
                             }
-                            fileNames.Add(s1.ToString());
+                            fileNames.Add(fileName.ToString());
                         }
                     }
                     else
@@ -90,9 +90,8 @@ namespace PelvoTo.ShellExtensions
                         _menuBitmap = bmp.GetHbitmap();
                         bmp.Dispose();
                     }
-                    IntPtr hBmp = _menuBitmap;
-                    mii.hbmpUnchecked = hBmp;
-                    mii.hbmpChecked = hBmp;
+                    mii.hbmpUnchecked = _menuBitmap;
+                    mii.hbmpChecked = _menuBitmap;
 
                     NativeCodeHelper.InsertMenuItem(hMenu, iMenu, /*fByPosition*/ 1, ref mii);
                 }
@@ -103,7 +102,7 @@ namespace PelvoTo.ShellExtensions
             }
             // The shell reads this as the count of command ids used; 2 is returned even when no
             // item was inserted or an exception was logged.
-            return (int)2; 
+            return 2;
         }
 
         /// <summary>
@@ -316,7 +315,7 @@ namespace PelvoTo.ShellExtensions
         /// handler for every file type ("*").
         /// </summary>
         [ComRegisterFunction]
-        private static void RegisterServer(String str1)
+        private static void RegisterServer(String keyName)
         {
             LogDebugInfo("RegisterServer");
 
@@ -330,8 +329,7 @@ namespace PelvoTo.ShellExtensions
 
                 // The value name must match the class Guid attribute, since the shell looks the
                 // handler up by CLSID.
-                rKey.SetValue(guid.ToString(), "PelvoToUploader");
-                rKey.ToString();
+                rKey.SetValue(guid, "PelvoToUploader");
                 rKey.Flush();
                 rKey.Close();
 
@@ -339,9 +337,8 @@ namespace PelvoTo.ShellExtensions
                 // The default value of this key names the CLSID the shell creates for the menu.
                 rKey = localKey.CreateSubKey("*\\shellex\\ContextMenuHandlers\\PelvoToUploader");
                 rKey.Flush();
-                rKey.SetValue(null, guid.ToString());
+                rKey.SetValue(null, guid);
 
-                rKey.ToString();
                 rKey.Flush();
                 rKey.Close();
                 LogDebugInfo("Registered");
@@ -357,10 +354,9 @@ namespace PelvoTo.ShellExtensions
         /// handler key is left in place.
         /// </summary>
         [ComUnregisterFunction]
-        private static void UnregisterServer(String str1)
+        private static void UnregisterServer(String keyName)
         {
             LogDebugInfo("UnregisterServer");
-            String str0 = String.Empty;
 
             try
             {
@@ -369,14 +365,12 @@ namespace PelvoTo.ShellExtensions
                 RegistryKey rKey;
 
                 rKey = localKey.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Shell Extensions\\Approved", true);
-                rKey.ToString();
                 rKey.DeleteValue(guid);
                 rKey.Close();
 
 
                 localKey = Registry.ClassesRoot;
-                str0 = "*\\shellex\\ContextMenuHandlers\\PelvoToUploader";
-                localKey.DeleteSubKey(str0);
+                localKey.DeleteSubKey("*\\shellex\\ContextMenuHandlers\\PelvoToUploader");
             }
             catch (Exception e)
             {

@@ -78,7 +78,7 @@ namespace PelvoTo.ShellExtensions.NativeCode
     internal interface IDataObject
     {
         [PreserveSig]
-        int GetData(ref FORMATETC a, ref STGMEDIUM b);
+        int GetData(ref FORMATETC format, ref STGMEDIUM medium);
         [PreserveSig]
         void GetDataHere(int a, ref STGMEDIUM b);
         [PreserveSig]
