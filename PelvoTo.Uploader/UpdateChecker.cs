@@ -57,16 +57,16 @@ namespace PelvoTo.Uploader
 
                         ms.Position = 0;
 
-                        BusinessLogic.LinkWraper linkContainer = global::PelvoTo.Uploader.Helpers.SerializationHelper.Deserialize<PelvoTo.Uploader.BusinessLogic.LinkWraper>(ms);
-                        BusinessLogic.ApplicationLink uploadedLink = linkContainer.Link;
+                        BusinessLogic.LinkWraper linkContainer = SerializationHelper.Deserialize<BusinessLogic.LinkWraper>(ms);
+                        BusinessLogic.ApplicationLink applicationLink = linkContainer.Link;
 
                         Version curVersion = SettingsHelper.AssemblyVersion;
                         
                         // Only a strictly newer version triggers a notification. An equal or older
                         // one is silent.
-                        if (uploadedLink.Version > curVersion)
+                        if (applicationLink.Version > curVersion)
                         {
-                            Uri uri = new Uri(uploadedLink.DownloadLink);
+                            Uri uri = new Uri(applicationLink.DownloadLink);
                             ErrorManager.Notify(Properties.Resources.NewVersionAvailabe, 
                                 System.Windows.Forms.ToolTipIcon.Info, 
                                 new Commands.AbstractCommand[] { new Commands.OpenLinkCommand(uri) });

@@ -98,10 +98,10 @@ namespace PelvoTo.Uploader
                 sw.Flush();
                 stream.Position = 0;
 
-                RootImageLincksCollector image;
+                RootImageLincksCollector response;
                 try
                 {
-                    image = SerializationHelper.Deserialize<RootImageLincksCollector>(stream);
+                    response = SerializationHelper.Deserialize<RootImageLincksCollector>(stream);
                 }
                 catch (UploaderException ex)
                 {
@@ -111,18 +111,18 @@ namespace PelvoTo.Uploader
                 //NOTE server send authentication code only once
                 if (string.IsNullOrEmpty(Properties.Settings.Default.AuthCode))
                 {
-                    Properties.Settings.Default.AuthCode = image.AutherizationCode;
+                    Properties.Settings.Default.AuthCode = response.AutherizationCode;
                     Properties.Settings.Default.Save();
                 }
 
-                if (image.Errors != null)
+                if (response.Errors != null)
                 {
-                    throw new UploaderException(image.Errors[0].Message);
+                    throw new UploaderException(response.Errors[0].Message);
                 }
 
                 // Assumes at least one descriptor when no errors are present; an empty list throws
                 // here and counts as a failed attempt.
-                return image.Descriptors[0];
+                return response.Descriptors[0];
             }
         }
 
@@ -157,21 +157,21 @@ namespace PelvoTo.Uploader
             }
 
 
-            HttpWebRequest web = (HttpWebRequest)WebRequest.Create(uploadLink);
-            web.Method = "POST";
-            web.UserAgent = string.Format("Raltenia.com Uploader v.{0}", SettingsHelper.LargeVersion);
-            web.ContentType = "multipart/form-data; boundary=" + boundary;
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uploadLink);
+            request.Method = "POST";
+            request.UserAgent = string.Format("Raltenia.com Uploader v.{0}", SettingsHelper.LargeVersion);
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
             // Disabling Expect: 100-continue sends the body at once instead of waiting for an
             // interim reply.
-            web.ServicePoint.Expect100Continue = false;
+            request.ServicePoint.Expect100Continue = false;
             Encoding enc = Encoding.ASCII;
             byte[] contentHeaderBytes = enc.GetBytes(contentHeader);
             byte[] footerBytes = enc.GetBytes(footer);
 
             // Must equal the bytes written below, or the request fails.
-            web.ContentLength = contentHeaderBytes.Length + imageBytes.Length + footerBytes.Length;
+            request.ContentLength = contentHeaderBytes.Length + imageBytes.Length + footerBytes.Length;
 
-            using (Stream stream = web.GetRequestStream())
+            using (Stream stream = request.GetRequestStream())
             {
                 stream.Write(contentHeaderBytes, 0, contentHeaderBytes.Length);
                 stream.Write(imageBytes, 0, imageBytes.Length);
@@ -179,7 +179,7 @@ namespace PelvoTo.Uploader
                 stream.Flush();
             }
 
-            return web;
+            return request;
         }
 
         #endregion

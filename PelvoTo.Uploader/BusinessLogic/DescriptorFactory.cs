@@ -16,16 +16,16 @@ namespace PelvoTo.Uploader.BusinessLogic
         {
             // The descriptor keeps the passed image, so the caller must not dispose it while the
             // descriptor is in use.
-            ImageDescriptor rez = new ImageDescriptor();
-            ThumbnailImage ticon = new ThumbnailImage();
-            ticon.Image = CreateThumbnail(img);
-            rez.LargeThumbnailImage = ticon;
-            rez.FilePath = path;
-            rez.Image = img;
-            rez.OriginalImageFormat = ImageHelper.GetIamgeFormat(img);
+            ImageDescriptor descriptor = new ImageDescriptor();
+            ThumbnailImage thumbnail = new ThumbnailImage();
+            thumbnail.Image = CreateThumbnail(img);
+            descriptor.LargeThumbnailImage = thumbnail;
+            descriptor.FilePath = path;
+            descriptor.Image = img;
+            descriptor.OriginalImageFormat = ImageHelper.GetIamgeFormat(img);
             // Uses local time, not UTC.
-            rez.CreationTime = DateTime.Now;
-            return rez;
+            descriptor.CreationTime = DateTime.Now;
+            return descriptor;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace PelvoTo.Uploader.BusinessLogic
         /// </summary>
         public static Image CreateThumbnail(Image img)
         {
-            int thumbnailWidth=0, thumbnailHeight = 0;
+            int left=0, top = 0;
             int newWidth=0, newHeight = 0;
             using (Image thumbnail = new Bitmap(
                 Properties.Settings.Default.LadgeThumbnailSize.Width,
@@ -56,21 +56,21 @@ namespace PelvoTo.Uploader.BusinessLogic
 
                 // A relatively taller image fills the box height. A relatively wider one fills the
                 // box width.
-                if (((float)img.Height / (float)img.Width) >= ((float)newHeight / (float)newWidth))
+                if ((float)img.Height / img.Width >= (float)newHeight / newWidth)
                 {
                     // In this branch newWidth becomes at most the box width, so the horizontal
                     // offset is zero or positive.
                     newWidth = (int)((float)img.Width * newHeight / img.Height);
                     
-                    thumbnailWidth = (Properties.Settings.Default.LadgeThumbnailSize.Width - newWidth) / 2;
+                    left = (Properties.Settings.Default.LadgeThumbnailSize.Width - newWidth) / 2;
                 }
                 else
                 {
                     newHeight = (int)((float)img.Height * newWidth / img.Width);
-                    thumbnailHeight = (Properties.Settings.Default.LadgeThumbnailSize.Height - newHeight) / 2;
+                    top = (Properties.Settings.Default.LadgeThumbnailSize.Height - newHeight) / 2;
                 }
 
-                thumbnailGraph.DrawImage(img, thumbnailWidth, thumbnailHeight, newWidth, newHeight);
+                thumbnailGraph.DrawImage(img, left, top, newWidth, newHeight);
                 thumbnailGraph.DrawRectangle(Pens.Gray, 0, 0,
                     Properties.Settings.Default.LadgeThumbnailSize.Width - 1,
                     Properties.Settings.Default.LadgeThumbnailSize.Height - 1);

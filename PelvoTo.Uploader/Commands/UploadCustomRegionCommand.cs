@@ -54,11 +54,11 @@ namespace PelvoTo.Uploader.Commands
                     if (printScreenForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
                         Image img = printScreenForm.ScreenShot;
-                        string tempPath = FileSystemHelper.GetPathForScreenshot();
+                        string screenshotPath = FileSystemHelper.GetPathForScreenshot();
                         // The screenshot is saved first, so the descriptor has a file path that can
                         // later reload the image.
-                        img.Save(tempPath, SettingsHelper.ScreenshotImageFormat);
-                        UploadImage(img, tempPath, true);
+                        img.Save(screenshotPath, SettingsHelper.ScreenshotImageFormat);
+                        UploadImage(img, screenshotPath, true);
                         CommandProvider.Instance.ExecuteCommand(typeof(OpenMainFormCommand));
                     }
                 }

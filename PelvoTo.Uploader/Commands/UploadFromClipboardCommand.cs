@@ -56,10 +56,10 @@ namespace PelvoTo.Uploader.Commands
                 System.Drawing.Image img = (System.Drawing.Image)obj;
 
                 // Clipboard images have no file, so they are saved to a screenshot path first.
-                String tempPath = FileSystemHelper.GetPathForScreenshot();
-                img.Save(tempPath, SettingsHelper.ScreenshotImageFormat);
+                String screenshotPath = FileSystemHelper.GetPathForScreenshot();
+                img.Save(screenshotPath, SettingsHelper.ScreenshotImageFormat);
 
-                UploadImage(img, tempPath, true);
+                UploadImage(img, screenshotPath, true);
                 CommandProvider.Instance.ExecuteCommand(typeof(OpenMainFormCommand));
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace PelvoTo.Uploader.UI
         /// <param name="commandProvider">The command provider.</param>
         public UIFactory(CommandProvider commandProvider)
         {
-            Guard.CheckNotNull(commandProvider, "commandManager");
+            Guard.CheckNotNull(commandProvider, "commandProvider");
 
             _commandProvider = commandProvider;
         }
@@ -248,8 +248,7 @@ namespace PelvoTo.Uploader.UI
         public ToolStripMenuItem CreateMenuItemByCommand(AbstractCommand command)
         {
             // A new item is created on every call, even when the same command is passed again.
-            ToolStripMenuItem item = new ToolStripMenuItemEx(command);
-            return item;
+            return new ToolStripMenuItemEx(command);
         }
 
         /// <summary>
@@ -259,9 +258,7 @@ namespace PelvoTo.Uploader.UI
         /// <returns></returns>
         private ToolStripMenuItem CreateRootItem(string name)
         {
-            ToolStripMenuItem item = new ToolStripMenuItem(name);
-
-            return item;
+            return new ToolStripMenuItem(name);
         }
         #endregion
 

@@ -50,8 +50,8 @@ namespace PelvoTo.Uploader.UI
             _timer.Tick += new System.EventHandler(_timer_Tick);
             _timer.Start();
 
-            // Five extra pixels per side over the configured thumbnail size, e.g. 150x110 becomes
-            // 155x115.
+            // Five extra pixels on each axis over the configured thumbnail size, e.g. 150x110
+            // becomes 155x115.
             _imageListLarge.ImageSize = new System.Drawing.Size(Settings.Default.LadgeThumbnailSize.Width + 5, Settings.Default.LadgeThumbnailSize.Height + 5);
 
             _today = new ListViewGroup("Today");
