@@ -162,10 +162,10 @@ namespace PelvoTo.ShellExtensions
         /// </summary>
         private bool IsImageExtension(string path)
         {
-            string ext = path.ToLower();
+            string lowerPath = path.ToLower();
             foreach (string imageExt in SupportedImageExtensions)
             {
-                if (ext.EndsWith(imageExt))
+                if (lowerPath.EndsWith(imageExt))
                     return true;
             }
             return false;
